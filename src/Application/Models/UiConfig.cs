@@ -1,0 +1,10 @@
+namespace Plugin.App.Models
+{
+    public class UiConfig
+    {
+        /// <summary>
+        /// Темный режим плагина
+        /// </summary>
+        public bool DarkMode { get; set; }
+    }
+}
