@@ -14,6 +14,7 @@ using System.Windows.Threading;
 using Plugin.Sdk.Wpf.ViewModels;
 using QRCoder.Xaml;
 using Splat;
+using ILogger = Serilog.ILogger;
 
 namespace Plugin.App.Wpf.ViewModels.Configs
 {

@@ -1,0 +1,12 @@
+namespace Plugin.App.Enums
+{
+    /// <summary>
+    /// Состояние оплаты на гостевом экране
+    /// </summary>
+    public enum GuestQrViewState
+    {
+        Wait,
+        Paid,
+        Cancel
+    }
+}

@@ -1,0 +1,10 @@
+namespace Plugin.Sdk.Wpf.Enums
+{
+    public enum ProcessAttachingType
+    {
+        /// <summary>
+        /// Отдельное окно на весь указанный экран
+        /// </summary>
+        IndependentScreen
+    }
+}
