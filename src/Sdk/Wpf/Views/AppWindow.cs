@@ -10,6 +10,7 @@ namespace Plugin.Sdk.Wpf.Views
         public AppWindow(ResourceDictionary theme)
         {
             Title = "Method";
+            Topmost = true;
             Resources.MergedDictionaries.Add(theme);
             SetResourceReference(BackgroundProperty, "BackgroundBrush");
             SetResourceReference(ForegroundProperty, "ForegroundBrush");
