@@ -15,13 +15,18 @@ namespace Plugin.Sdk.Wpf.Services
         protected abstract bool IsDarkTheme { get; }
 
         /// <summary>
+        /// Поле типа object: без него класс не загрузить там, где нет WPF (Mono)
+        /// </summary>
+        private object _theme;
+
+        /// <summary>
         /// Словарь ресурсов выбранной темы
         /// </summary>
-        public ResourceDictionary Theme { get; private set; }
+        public ResourceDictionary Theme => (ResourceDictionary)_theme;
 
         public void Load()
         {
-            Theme = new ResourceDictionary { Source = new Uri(IsDarkTheme ? DarkThemeUri : LightThemeUri, UriKind.Relative) };
+            _theme = new ResourceDictionary { Source = new Uri(IsDarkTheme ? DarkThemeUri : LightThemeUri, UriKind.Relative) };
         }
     }
 }
