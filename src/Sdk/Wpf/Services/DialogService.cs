@@ -85,7 +85,7 @@ namespace Plugin.Sdk.Wpf.Services
 
         private (AppWindow View, TViewModel ViewModel) Open<TViewModel>(Parameter[] parameters) where TViewModel : class, IRoutableViewModel
         {
-            var window = new AppWindow(_resourceService.Theme) { SizeToContent = SizeToContent.WidthAndHeight };
+            var window = NewWindow();
             var screen = new AppRouterScreen(window);
             var viewModel = _scope.Resolve<TViewModel>(parameters.Append(new TypedParameter(typeof(IScreen), screen)));
             var view = _scope.Resolve<IViewFor<TViewModel>>();
@@ -97,7 +97,8 @@ namespace Plugin.Sdk.Wpf.Services
 
         private AppWindow MessageWindow(string title, string text, string buttonText)
         {
-            var window = new AppWindow(_resourceService.Theme) { Title = title, SizeToContent = SizeToContent.WidthAndHeight };
+            var window = NewWindow();
+            window.Title = title;
             var button = new Button { Content = buttonText, Margin = new Thickness(0, 16, 0, 0), Padding = new Thickness(16, 6, 16, 6) };
             button.Click += delegate { window.Close(); };
             window.Content = new StackPanel
@@ -106,6 +107,15 @@ namespace Plugin.Sdk.Wpf.Services
                 Children = { new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap, MaxWidth = 420 }, button }
             };
             return window;
+        }
+
+        /// <summary>
+        /// Тема загружается заново в UI потоке: кисти, созданные в другом потоке, окну недоступны
+        /// </summary>
+        private AppWindow NewWindow()
+        {
+            _resourceService.Load();
+            return new AppWindow(_resourceService.Theme) { SizeToContent = SizeToContent.WidthAndHeight };
         }
 
         private static T Invoke<T>(Func<T> action) => UiDispatcher.Value.Invoke(action);
