@@ -60,6 +60,15 @@ namespace Plugin.Tests
         }
 
         [Fact]
+        public void PluginUserPinIsASetting()
+        {
+            _host.Users[0].Pin = "2468";
+            Environment.SetEnvironmentVariable("METHOD_IIKO_USER_PIN", "2468");
+            try { Assert.Empty(FailedDiagnostics()); }
+            finally { Environment.SetEnvironmentVariable("METHOD_IIKO_USER_PIN", null); }
+        }
+
+        [Fact]
         public void ReturnPaymentReversesPaidOrder()
         {
             var payData = Start().Resolve<IMethodPurchaseService>().GetPayData(1500, "Заказ №3");

@@ -10,7 +10,7 @@ namespace Plugin.App.Services
 
         public int PluginLicenseModuleId => PluginLicense;
 
-        public string IikoUserPin => "753159";
+        public string IikoUserPin => System.Environment.GetEnvironmentVariable("METHOD_IIKO_USER_PIN") ?? "753159";
 
         public string ReleaseVersion => Version;
 
