@@ -4,7 +4,7 @@ using ReactiveUI.Fody.Helpers;
 
 namespace Plugin.App.Models
 {
-    public class TableData : ReactiveUI.ReactiveObject
+    public class TableData : ReactiveObject
     {
         /// <summary>
         /// Идентификатор столика

@@ -27,14 +27,13 @@ namespace Plugin.App.Services
         public IEnumerable<DiagnosticItem> GetDiagnosticItems()
         {
             var rest = _purchaseClient.Register(100, "Diagnostic order");
-            var list = new List<DiagnosticItem>
+            return new List<DiagnosticItem>
             {
                 CheckSectorAccess(rest),
                 CheckPaymentType(),
                 CheckHostAccess(rest),
                 CheckPluginUser(),
             };
-            return list;
         }
 
         private DiagnosticItem CheckSectorAccess(RestSharp.RestResponse<Order> rest)

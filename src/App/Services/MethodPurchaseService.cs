@@ -45,17 +45,14 @@ namespace Plugin.App.Services
                 };
             }
             
-            var orderId = rest.Data.Id;
             var payLink = _purchaseClient.GetPurchaseLink(rest.Data.Id);
                     
-            var paymentAttribute = new MethodPaymentData
+            return new MethodPaymentData
             {
-                Id = orderId,
+                Id = rest.Data.Id,
                 PayLink = payLink,
                 Success = true
             };
-                
-            return paymentAttribute;
         }
 
         public MethodPaymentData CancelPay(long paymentId, int amount)
@@ -89,14 +86,12 @@ namespace Plugin.App.Services
                 };
             }
 
-            var paymentAttribute = new MethodPaymentData
+            return new MethodPaymentData
             {
                 Id = paymentId,
                 PayLink = "",
                 Success = true
             };
-
-            return paymentAttribute;
         }
 
         public bool IsPaid(long paymentId)

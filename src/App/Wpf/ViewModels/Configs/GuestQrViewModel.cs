@@ -52,21 +52,19 @@ namespace Plugin.App.Wpf.ViewModels.Configs
             SetPaidStateCommand = ReactiveCommand.CreateFromObservable(SetPaidState);
             SetCancelStateCommand = ReactiveCommand.CreateFromObservable(SetCancelState);
             
-            var disposables = new CompositeDisposable();
-            disposables.Add(GenerateQrCodeCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables = new CompositeDisposable();
+            _disposables.Add(GenerateQrCodeCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            disposables.Add(SetPaidStateCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables.Add(SetPaidStateCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            disposables.Add(SetCancelStateCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables.Add(SetCancelStateCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            
-            _disposables = disposables;
         }
 
         public IObservable<Unit> GenerateQrCode()

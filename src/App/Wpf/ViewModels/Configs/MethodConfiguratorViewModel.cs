@@ -51,16 +51,15 @@ namespace Plugin.App.Wpf.ViewModels.Configs
             LoadConfigCommand = ReactiveCommand.CreateFromObservable(LoadConfig);
             SaveConfigCommand = ReactiveCommand.CreateFromObservable(SaveConfig, CanSaveConfigObservable);
             OpenTablesConfigurationCommand = ReactiveCommand.CreateFromObservable(OpenTablesConfiguration);
-            var disposable = new CompositeDisposable();
-            disposable.Add(LoadConfigCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables = new CompositeDisposable();
+            _disposables.Add(LoadConfigCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            disposable.Add(SaveConfigCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables.Add(SaveConfigCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            _disposables = disposable;
         }
 
         #region Properties
@@ -188,7 +187,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
 
         internal bool CheckAccessToMethod(MethodConfig config)
         {
-            var purchaseClient = PluginContext.Container.Resolve<IPurchaseClient>(new Autofac.NamedParameter("configuration", config));
+            var purchaseClient = PluginContext.Container.Resolve<IPurchaseClient>(new NamedParameter("configuration", config));
             var result = purchaseClient.Register(100, "Заказ для проверки конфигуратора");
 
             if (result.StatusCode == 0)

@@ -40,21 +40,20 @@ namespace Plugin.App.Wpf.ViewModels.Configs
             TablesBindable = new ObservableCollectionExtended<TableData>();
             LoadConfigCommand = ReactiveCommand.CreateFromObservable(LoadConfig);
             SaveConfigCommand = ReactiveCommand.CreateFromObservable(SaveConfig);
-            var disposable = new CompositeDisposable();
-            disposable.Add(Tables.Connect()
+            _disposables = new CompositeDisposable();
+            _disposables.Add(Tables.Connect()
                 .Sort(SortExpressionComparer<TableData>.Ascending(t => t.SectionName)
                 .ThenByAscending(t => t.Number))
                 .Bind(TablesBindable)
                 .Subscribe());
-            disposable.Add(LoadConfigCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables.Add(LoadConfigCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            disposable.Add(SaveConfigCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables.Add(SaveConfigCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            _disposables = disposable;
         }
 
         #region Properties
@@ -102,7 +101,7 @@ namespace Plugin.App.Wpf.ViewModels.Configs
                             Id = x.Id,
                             Number = x.Number.ToString(),
                             TableName = x.Name,
-                            MtdRef = tablesMtdRef.TryGetValue(x.Id, out var mttdRef) ? mttdRef : null
+                            MtdRef = tablesMtdRef.TryGetValue(x.Id, out var mtdRef) ? mtdRef : null
                         })
                         .ToList();
                 Dispatcher.Invoke(() =>

@@ -37,16 +37,15 @@ namespace Plugin.App.Wpf.ViewModels.Configs
             _logger = logger;
             LoadConfigCommand = ReactiveCommand.CreateFromObservable(LoadConfig);
             SaveConfigCommand = ReactiveCommand.CreateFromObservable(SaveConfig);
-            var disposable = new CompositeDisposable();
-            disposable.Add(LoadConfigCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables = new CompositeDisposable();
+            _disposables.Add(LoadConfigCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            disposable.Add(SaveConfigCommand.ThrownExceptions.Subscribe(ex =>
+            _disposables.Add(SaveConfigCommand.ThrownExceptions.Subscribe(ex =>
             {
                 _logger.Error(ex, ex.Message);
             }));
-            _disposables = disposable;
         }
 
         #region Properties
